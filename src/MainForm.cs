@@ -529,15 +529,15 @@ namespace OmapScaler
 			switch(cpu.getCurrentState())
 			{
 				// A state matching none of the cases leaves the previous text and colour in place.
-				case CpuClocker.CPUSTATE_UNDERCLOCKED:
+				case CpuClocker.UNDERCLOCKED:
 					lblCurrentState.Text = "Underclocked";
 					lblCurrentState.ForeColor = Color.Green;
 					break;
-				case CpuClocker.CPUSTATE_NORMAL:
+				case CpuClocker.DEFAULT_CLOCK:
 					lblCurrentState.Text = "Default clock";
 					lblCurrentState.ForeColor = Color.Black;
 					break;
-				case CpuClocker.CPUSTATE_OVERCLOCKED:
+				case CpuClocker.OVERCLOCKED:
 					lblCurrentState.Text = "Overclocked";
 					lblCurrentState.ForeColor = Color.Red;
 					break;
