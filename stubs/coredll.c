@@ -50,7 +50,6 @@ static int64_t machineIdleMs(void)
 	return (int64_t) idle * 1000 / sysconf(_SC_CLK_TCK);
 }
 
-static pthread_mutex_t idleLock = PTHREAD_MUTEX_INITIALIZER;
 static int64_t lastMachineIdle = -1, lastNowMs, idleMs;
 
 /*
@@ -61,7 +60,6 @@ int GetIdleTime(void)
 {
 	int64_t machineIdle = machineIdleMs() / sysconf(_SC_NPROCESSORS_ONLN);
 	int64_t now = monotonicNs() / 1000000;
-	pthread_mutex_lock(&idleLock);
 	if (lastMachineIdle < 0)
 		idleMs = machineIdle;
 	else
@@ -74,9 +72,7 @@ int GetIdleTime(void)
 	}
 	lastMachineIdle = machineIdle;
 	lastNowMs = now;
-	int result = (int) idleMs;
-	pthread_mutex_unlock(&idleLock);
-	return result;
+	return (int) idleMs;
 }
 
 struct ProcessInfo
@@ -101,7 +97,7 @@ int CreateProcess(const char *strImageName, const char *strCmdLine, void *pProce
 	void *pThreadAttributes, int bInheritsHandle, int wCreationFlags, void *pEnvironment,
 	void *pCurrentDir, unsigned char *bArray, struct ProcessInfo *oProc)
 {
-	char *line = strdup(strCmdLine != NULL ? strCmdLine : "");
+	char *line = strdup(strCmdLine);
 	char *argv[64];
 	int argc = 0;
 	argv[argc++] = (char *) strImageName;
