@@ -64,6 +64,11 @@ namespace OmapScaler
 			ocClock = OmapScaler.Config.ConfigManager.overclockFreq;
 			ucClock= OmapScaler.Config.ConfigManager.underclockFreq;
 			defaultClock= OmapScaler.Config.ConfigManager.defaultFreq;
+			// With overclocking or underclocking switched off, that target is the default clock.
+			if (!OmapScaler.Config.ConfigManager.overclockEnabled)
+				ocClock = defaultClock;
+			if (!OmapScaler.Config.ConfigManager.underclockEnabled)
+				ucClock = defaultClock;
 			currentClock = defaultClock;
 
 		}
@@ -82,10 +87,13 @@ namespace OmapScaler
 		[DllImport("coredll.Dll")]
 			private static extern int CreateProcess(string strImageName, string strCmdLine, IntPtr pProcessAttributes, IntPtr pThreadAttributes, int bInheritsHandle, 
 			int wCreationFlags, IntPtr pEnvironment, IntPtr pCurrentDir, byte[] bArray, ProcessInfo oProc );
+
+		[DllImport("coredll.Dll")]
+			private static extern int CloseHandle(int hObject);
 		
 		/// <summary>
-		/// Changes the clock by starting OmapClock.exe with "-clock &lt;MHz&gt;"; the result and
-		/// process handles are not checked.
+		/// Changes the clock by starting OmapClock.exe with "-clock &lt;MHz&gt;"; the result is not
+		/// checked, and the process and thread handles are closed.
 		/// </summary>
 		private void omapClock(int clockFreq)
 		{ 
@@ -93,6 +101,8 @@ namespace OmapScaler
 			CreateProcess("OmapClock.exe", "-clock " + clockFreq, 
 				System.IntPtr.Zero,System.IntPtr.Zero,0,0,
 				System.IntPtr.Zero,System.IntPtr.Zero,new byte[128], procInfo);
+			CloseHandle(procInfo.Process);
+			CloseHandle(procInfo.Thread);
 		}
 		
 

@@ -572,6 +572,8 @@ namespace OmapScaler
 			numericUpDownUpdatePeriod.Value = (decimal)Config.ConfigManager.pollPeriod;
 			numericUpDownClockThreshold.Value = (decimal)Config.ConfigManager.clockThresh;
 			numericUpDownMaxClockStep.Value = (decimal)Config.ConfigManager.maxClockStep;
+			checkBoxOverclock.Checked = Config.ConfigManager.overclockEnabled;
+			checkBox1.Checked = Config.ConfigManager.underclockEnabled;
 			// Applied straight to the timer as well, because the timer only picks up the period
 			// from here and from Save; the 1000 ms set at design time is replaced as soon as the
 			// form loads.
@@ -590,6 +592,8 @@ namespace OmapScaler
 			Config.ConfigManager.pollPeriod = (int)numericUpDownUpdatePeriod.Value;
 			Config.ConfigManager.clockThresh = (int)numericUpDownClockThreshold.Value;
 			Config.ConfigManager.maxClockStep = (int)numericUpDownMaxClockStep.Value;
+			Config.ConfigManager.overclockEnabled = checkBoxOverclock.Checked;
+			Config.ConfigManager.underclockEnabled = checkBox1.Checked;
 			Config.ConfigManager.Save();
 			// Runs after Save so the clocker rereads the values just stored rather than the
 			// previous ones.

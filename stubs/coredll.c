@@ -1,5 +1,5 @@
 /*
- * Stand-in for coredll.dll, the handheld's (Windows CE) system library, holding only the four
+ * Stand-in for coredll.dll, the handheld's (Windows CE) system library, holding only the five
  * functions that src/CpuMonitor.cs and src/CpuClocker.cs import. Built as libcoredll.so; both
  * spellings of the name are mapped onto it by stubs/OmapScaler.exe.config.
  */
@@ -116,5 +116,11 @@ int CreateProcess(const char *strImageName, const char *strCmdLine, void *pProce
 		pthread_detach(reaper);
 	oProc->Process = pid;
 	oProc->ProcessID = pid;
+	return 1;
+}
+
+/* The handles CreateProcess hands out are process ids that hold nothing open. */
+int CloseHandle(int hObject)
+{
 	return 1;
 }

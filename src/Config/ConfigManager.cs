@@ -23,6 +23,8 @@ namespace OmapScaler.Config
 		public const string UNDERCLOCK_LOAD= "ucLoad" ;
 		public const string OVERCLOCK_LOAD= "ocLoad" ;
 		public const string CLOCK_THRESHOLD= "clockThresh" ;
+		public const string OVERCLOCK_ENABLED= "ocEnabled" ;
+		public const string UNDERCLOCK_ENABLED= "ucEnabled" ;
 
 		// the directory where the settings file will be (should be the directory where this dll is).
 		public static string dbLocDefault = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName); 
@@ -70,8 +72,9 @@ namespace OmapScaler.Config
 		//  If key does not then a new pair is added.
 		public static void Set(string key, string val)
 		{
-			// Set does not load the file itself, so it throws if no Get has run yet to create
-			// configDB.
+			if (configDB == null)
+				setupConfigDB();
+
 			if (ht == null)
 				ht = configDB.GetConfig();
 
@@ -199,6 +202,30 @@ namespace OmapScaler.Config
 			set
 			{
 				ConfigManager.Set(ConfigManager.UNDERCLOCK_LOAD, value.ToString()) ;
+			}
+		}
+
+		public static bool overclockEnabled
+		{
+			get
+			{
+				return Convert.ToBoolean(Get(ConfigManager.OVERCLOCK_ENABLED, "True")) ;
+			}
+			set
+			{
+				ConfigManager.Set(ConfigManager.OVERCLOCK_ENABLED, value.ToString()) ;
+			}
+		}
+
+		public static bool underclockEnabled
+		{
+			get
+			{
+				return Convert.ToBoolean(Get(ConfigManager.UNDERCLOCK_ENABLED, "True")) ;
+			}
+			set
+			{
+				ConfigManager.Set(ConfigManager.UNDERCLOCK_ENABLED, value.ToString()) ;
 			}
 		}
 

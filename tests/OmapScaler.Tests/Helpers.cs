@@ -27,7 +27,6 @@ namespace OmapScaler.Tests
 		public static void Store(int ocLoad, int ucLoad, int clockThresh, int maxClockStep, int defaultFreq, int overclockFreq, int underclockFreq)
 		{
 			FreshConfig();
-			ConfigManager.Get(ConfigManager.POLL_PERIOD);
 			ConfigManager.pollPeriod = 1000;
 			ConfigManager.ocLoad = ocLoad;
 			ConfigManager.ucLoad = ucLoad;

@@ -112,8 +112,10 @@ namespace OmapScaler.Tests
 			Assert.Equal(stored, SettingsShown());
 			foreach (string name in controls)
 				Get<NumericUpDown>(name).Value = Get<NumericUpDown>(name).Maximum;
+			Get<CheckBox>("checkBoxOverclock").Checked = false;
 			Get<Button>("buttonConfigCancel").PerformClick();
 			Assert.Equal(stored, SettingsShown());
+			Assert.True(Get<CheckBox>("checkBoxOverclock").Checked);
 		}
 
 		[Fact]
@@ -125,6 +127,7 @@ namespace OmapScaler.Tests
 			int[] saved = { 100, 0, 4, 30, 160, 280, 120, 1500 };
 			for (int i = 0; i < controls.Length; i++)
 				Get<NumericUpDown>(controls[i]).Value = saved[i];
+			Get<CheckBox>("checkBox1").Checked = false;
 			Get<Button>("buttonSettingsSave").PerformClick();
 
 			Assert.Equal(1500, Get<Timer>("formTimer").Interval);
@@ -134,6 +137,7 @@ namespace OmapScaler.Tests
 			next.Load();
 			Hashtable config = next.GetConfig();
 			Assert.Equal(saved.Select(value => value.ToString()), keys.Select(key => config[key]));
+			Assert.Equal(new[] { "True", "False" }, new[] { config[ConfigManager.OVERCLOCK_ENABLED], config[ConfigManager.UNDERCLOCK_ENABLED] });
 		}
 
 		[Fact]

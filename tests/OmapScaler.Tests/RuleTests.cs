@@ -28,6 +28,9 @@ namespace OmapScaler.Tests
 			ConfigManager.ocLoad = -1;
 			clocker.readConfigSettings();
 			Assert.Equal(new[] { 200, 230 }, Clock(clocker, 2));
+			ConfigManager.overclockEnabled = false;
+			clocker.readConfigSettings();
+			Assert.Equal(new[] { 200, 200 }, Clock(clocker, 2));
 		}
 
 		[Fact]
