@@ -16,7 +16,7 @@ namespace OmapScaler
 		private System.Windows.Forms.NumericUpDown numericUpDownUnderclockFreq;
 		private System.Windows.Forms.NumericUpDown numericUpDownOverclockFreq;
 		private System.Windows.Forms.Button buttonSettingsSave;
-		private System.Windows.Forms.CheckBox checkBox1;
+		private System.Windows.Forms.CheckBox checkBoxUnderclock;
 		private System.Windows.Forms.CheckBox checkBoxOverclock;
 		private System.Windows.Forms.TabControl tabControl1;
 		private System.Windows.Forms.Label label1;
@@ -112,7 +112,7 @@ namespace OmapScaler
 			this.numericUpDownUnderclockFreq = new System.Windows.Forms.NumericUpDown();
 			this.numericUpDownOverclockFreq = new System.Windows.Forms.NumericUpDown();
 			this.buttonSettingsSave = new System.Windows.Forms.Button();
-			this.checkBox1 = new System.Windows.Forms.CheckBox();
+			this.checkBoxUnderclock = new System.Windows.Forms.CheckBox();
 			this.checkBoxOverclock = new System.Windows.Forms.CheckBox();
 			this.tabControl1 = new System.Windows.Forms.TabControl();
 			this.tabAbout = new System.Windows.Forms.TabPage();
@@ -202,7 +202,7 @@ namespace OmapScaler
 			this.tabSettings.Controls.Add(this.numericUpDownUnderclockFreq);
 			this.tabSettings.Controls.Add(this.numericUpDownOverclockFreq);
 			this.tabSettings.Controls.Add(this.buttonSettingsSave);
-			this.tabSettings.Controls.Add(this.checkBox1);
+			this.tabSettings.Controls.Add(this.checkBoxUnderclock);
 			this.tabSettings.Controls.Add(this.checkBoxOverclock);
 			this.tabSettings.Location = new System.Drawing.Point(4, 22);
 			this.tabSettings.Size = new System.Drawing.Size(227, 263);
@@ -407,10 +407,10 @@ namespace OmapScaler
 			this.buttonSettingsSave.Text = "Save";
 			this.buttonSettingsSave.Click += new System.EventHandler(this.buttonSettingsSave_Click);
 			// 
-			// checkBox1
+			// checkBoxUnderclock
 			// 
-			this.checkBox1.Location = new System.Drawing.Point(20, 66);
-			this.checkBox1.Text = "Underclock";
+			this.checkBoxUnderclock.Location = new System.Drawing.Point(20, 66);
+			this.checkBoxUnderclock.Text = "Underclock";
 			// 
 			// checkBoxOverclock
 			// 
@@ -573,7 +573,7 @@ namespace OmapScaler
 			numericUpDownClockThreshold.Value = (decimal)Config.ConfigManager.clockThresh;
 			numericUpDownMaxClockStep.Value = (decimal)Config.ConfigManager.maxClockStep;
 			checkBoxOverclock.Checked = Config.ConfigManager.overclockEnabled;
-			checkBox1.Checked = Config.ConfigManager.underclockEnabled;
+			checkBoxUnderclock.Checked = Config.ConfigManager.underclockEnabled;
 			// Applied straight to the timer as well, because the timer only picks up the period
 			// from here and from Save; the 1000 ms set at design time is replaced as soon as the
 			// form loads.
@@ -593,7 +593,7 @@ namespace OmapScaler
 			Config.ConfigManager.clockThresh = (int)numericUpDownClockThreshold.Value;
 			Config.ConfigManager.maxClockStep = (int)numericUpDownMaxClockStep.Value;
 			Config.ConfigManager.overclockEnabled = checkBoxOverclock.Checked;
-			Config.ConfigManager.underclockEnabled = checkBox1.Checked;
+			Config.ConfigManager.underclockEnabled = checkBoxUnderclock.Checked;
 			Config.ConfigManager.Save();
 			// Runs after Save so the clocker rereads the values just stored rather than the
 			// previous ones.

@@ -127,7 +127,7 @@ namespace OmapScaler.Tests
 			int[] saved = { 100, 0, 4, 30, 160, 280, 120, 1500 };
 			for (int i = 0; i < controls.Length; i++)
 				Get<NumericUpDown>(controls[i]).Value = saved[i];
-			Get<CheckBox>("checkBox1").Checked = false;
+			Get<CheckBox>("checkBoxUnderclock").Checked = false;
 			Get<Button>("buttonSettingsSave").PerformClick();
 
 			Assert.Equal(1500, Get<Timer>("formTimer").Interval);
