@@ -109,7 +109,7 @@ namespace OmapScaler
 
 					// If the counter shows no elapsed time, this divides by zero and the result is
 					// not a finite number.
-					double idlePercent = (double) ((double) idleDiff /(double) countDiff);
+					double idlePercent = (double) idleDiff / countDiff;
 			
 					//multiple by 100 for whole number.
 					idlePercent = idlePercent*100;

@@ -564,14 +564,14 @@ namespace OmapScaler
 			// Assigning a value outside a control's Minimum..Maximum throws, so a stored value
 			// must fit: frequencies 50-300, poll period 500-10000, clock threshold 1-10, max clock
 			// step at least 1.
-			numericUpDownOverclockFreq.Value = (decimal)Config.ConfigManager.overclockFreq;
-			numericUpDownUnderclockFreq.Value = (decimal)Config.ConfigManager.underclockFreq;
-			numericUpDownOverclockLoad.Value = (decimal)Config.ConfigManager.ocLoad;
-			numericUpDownUnderclockLoad.Value = (decimal)Config.ConfigManager.ucLoad;
-			numericUpDownDefaultFreq.Value = (decimal)Config.ConfigManager.defaultFreq;
-			numericUpDownUpdatePeriod.Value = (decimal)Config.ConfigManager.pollPeriod;
-			numericUpDownClockThreshold.Value = (decimal)Config.ConfigManager.clockThresh;
-			numericUpDownMaxClockStep.Value = (decimal)Config.ConfigManager.maxClockStep;
+			numericUpDownOverclockFreq.Value = Config.ConfigManager.overclockFreq;
+			numericUpDownUnderclockFreq.Value = Config.ConfigManager.underclockFreq;
+			numericUpDownOverclockLoad.Value = Config.ConfigManager.ocLoad;
+			numericUpDownUnderclockLoad.Value = Config.ConfigManager.ucLoad;
+			numericUpDownDefaultFreq.Value = Config.ConfigManager.defaultFreq;
+			numericUpDownUpdatePeriod.Value = Config.ConfigManager.pollPeriod;
+			numericUpDownClockThreshold.Value = Config.ConfigManager.clockThresh;
+			numericUpDownMaxClockStep.Value = Config.ConfigManager.maxClockStep;
 			checkBoxOverclock.Checked = Config.ConfigManager.overclockEnabled;
 			checkBoxUnderclock.Checked = Config.ConfigManager.underclockEnabled;
 			// Applied straight to the timer as well, because the timer only picks up the period
