@@ -178,8 +178,7 @@ namespace OmapScaler
 
 		public int getSystemClock()
 		{
-           int clock = (int) cpu.getSystemClock();
-		   return clock ;
+			return (int) cpu.getSystemClock();
 		}
 
 

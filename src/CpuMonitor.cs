@@ -115,8 +115,7 @@ namespace OmapScaler
 					idlePercent = idlePercent*100;
 
 					//round by 2 for nice rouding
-					double load = Math.Round(100-idlePercent,2);
-					return load ;
+					return Math.Round(100-idlePercent,2);
 
 				}
 

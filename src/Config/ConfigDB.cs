@@ -22,8 +22,7 @@ namespace OmapScaler.Config
 		{
 			get
 			{
-				string p = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
-				return Path.GetDirectoryName(p);
+				return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
 			}
 		}
 
