@@ -11,7 +11,7 @@ using Xunit;
 
 namespace OmapScaler.Tests
 {
-	// The program's jobs, through MainForm as Main opens it.
+	// What the program does, through MainForm as Main opens it.
 	public class MainFormTests : IDisposable
 	{
 		readonly MainForm form = new MainForm();

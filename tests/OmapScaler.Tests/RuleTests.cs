@@ -6,7 +6,7 @@ using Xunit;
 
 namespace OmapScaler.Tests
 {
-	// The rules the jobs rest on. An overclock load below 0 always calls for overclocking, an
+	// The rules beneath MainForm. An overclock load below 0 always calls for overclocking, an
 	// underclock load above 100 always for underclocking, whatever this machine's real load.
 	public class RuleTests
 	{
